@@ -4,6 +4,8 @@ using UnityEngine.UI;
 
 public class AdmobManager
 {
+    public static AdmobManager Instance => Singleton<AdmobManager>.Instance;
+
     public BannerView bannerView;
     private string adUnitId_b = "ADMOB_BANNER_UNIT_ID";
     private string adUnitId_i = "ADMOB_INTERSTITIAL_UNIT_ID";

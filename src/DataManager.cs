@@ -6,6 +6,8 @@ using UnityEngine;
 
 public class DataManager
 {
+    public static DataManager Instance => Singleton<DataManager>.Instance;
+
     //完成进度
     public int completed { get; private set; }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 public class MessageManager
 {
+    public static MessageManager Instance => Singleton<MessageManager>.Instance;
+
     public Dictionary<string, DelMessageDelivery> _dicMessages = new Dictionary<string, DelMessageDelivery>();
 
     public void AddMsgListener(string messageType, DelMessageDelivery handler)

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class MusicManager
 {
+    public static MusicManager Instance => Singleton<MusicManager>.Instance;
+
 
     Dictionary<string, AudioClip> audioDic;
 

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class ResourceManager
 {
+    public static ResourceManager Instance => Singleton<ResourceManager>.Instance;
+
     public GameObject cardPrefab { get; private set; }
 
     private Dictionary<string, Sprite> styleSpritDic = new Dictionary<string, Sprite>();

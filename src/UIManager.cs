@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class UIManager
 {
+    public static UIManager Instance => Singleton<UIManager>.Instance;
+
     private Dictionary<UIType, GameObject> _UIDic = new Dictionary<UIType, GameObject>();
 
     private Stack<UIBase> _UIStack = new Stack<UIBase>();
