@@ -423,7 +423,7 @@ public class CardSystem : MonoBehaviour
 
         sb.Append('\n');
 
-        foreach (Card card in eliminateStack)
+        foreach (Card card in eliminateStack.Reverse())
         {
             sb.Append(card.col);
             sb.Append(',');
