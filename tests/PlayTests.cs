@@ -208,6 +208,9 @@ public class PlayTests : Game
         Assert.IsType<WinView>(Top);
         Click("WinView/BG/BackBtn");
         Assert.IsType<LevelView>(Top);
+        Assert.True(Find("LevelView/Levels/LevelGroup/Level_1/Lock").gameObject.activeSelf);
+        Host.Run(1.2f);
+        Assert.False(Find("LevelView/Levels/LevelGroup/Level_1/Lock").gameObject.activeSelf);
     }
 
     [Fact]
