@@ -5,7 +5,6 @@ public class MusicManager
 {
     public static MusicManager Instance => Singleton<MusicManager>.Instance;
 
-
     Dictionary<string, AudioClip> audioDic;
 
     AudioSource audio;
