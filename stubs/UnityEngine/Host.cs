@@ -210,7 +210,7 @@ namespace UnityEngine
         // Awake, once, for each behaviour of an active object and its active children, in order.
         internal static void Awake(GameObject o)
         {
-            if (!o.activeInHierarchy || o.prefab != null)
+            if (!o.activeInHierarchy)
             {
                 return;
             }
