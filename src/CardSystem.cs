@@ -354,7 +354,7 @@ public class CardSystem : MonoBehaviour
                     Vector3 key = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
                     if (cardDic.TryGetValue(key, out Card card))
                     {
-                        card.SetCardType(int.Parse(info[1]));
+                        card.SetCardType(info[1] == "35" ? 38 : int.Parse(info[1]));
                         card.HideOrShow(bool.Parse(info[2]));
                         card.SetClick(bool.Parse(info[3]));
                     }
@@ -394,6 +394,7 @@ public class CardSystem : MonoBehaviour
         }
         cardCount = cardDic.Count;
         SaveCurrentData();
+        Singleton<MessageManager>.Instance.SendMessage(Msg.Refresh, null);
     }
 
     public void SaveCurrentData()

@@ -99,6 +99,7 @@ public class DataManager
 
             if (temp[level * 2] - '0' > star)
             {
+                ClearCurrentData();
                 return;
             }
             temp[level * 2] = (char)(star + '0');

@@ -118,8 +118,8 @@ public class LevelView : UIBase
     {
         int level = DataManager.Instance.level;
         Transform newLevel = transform.Find("Levels/LevelGroup/Level_" + (level + 1));
-        GameObject levelLock = newLevel.Find("Lock").gameObject;
-        GameObject levelBlack = newLevel.Find("Black").gameObject;
+        GameObject levelLock = newLevel?.Find("Lock").gameObject;
+        GameObject levelBlack = newLevel?.Find("Black").gameObject;
         if (levelLock != null)
         {
             levelLock.SetActive(true);

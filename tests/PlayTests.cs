@@ -11,12 +11,11 @@ public class PlayTests : Game
 
     void Play(int level = 0)
     {
-        Start();
         if (level > 0)
         {
-            File.WriteAllText(Path.Combine(save, "Save"), "40;3,3\n42;\n42;\n42;");
-            new DataManager();
+            File.WriteAllText(Path.Combine(save, "Save"), "40;" + string.Join(",", Enumerable.Repeat(3, level)) + "\n42;\n42;\n42;");
         }
+        Start();
         OpenLevel("Spring", level);
         board = Find("GameView").GetComponent<CardSystem>();
     }
@@ -152,18 +151,20 @@ public class PlayTests : Game
     public void ReplayFromTheGameAndThePauseMenuDealsAgain()
     {
         Play();
-        MatchAPair();
+        MatchTwoPairs();
         Host.Run(1.1f);
         Click("GameView/LeftButtons/ReplayBtn");
         Assert.Equal(14, Tiles().Count);
         Assert.Equal("Score: 0", Text("Score"));
         Assert.Equal("Time: 0:0", Text("Time"));
+        Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
 
-        MatchAPair();
+        MatchTwoPairs();
         Click("GameView/RightButtons/PauseBtn");
         Click("PauseView/BG/ReplayBtn");
         Assert.IsType<GameView>(Top);
         Assert.Equal(14, Tiles().Count);
+        Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
         Assert.Equal(0, DataManager.Instance.Score);
         Assert.Equal(0, DataManager.Instance.Time.GetTime());
     }
@@ -214,15 +215,41 @@ public class PlayTests : Game
     }
 
     [Fact]
+    public void WinningASeasonsLastLevelGoesBackToTheLevelList()
+    {
+        Play(39);
+        Card[] pair = Tiles(true).Take(2).ToArray();
+        Kinds(pair);
+        foreach (Card c in Tiles().Except(pair))
+        {
+            c.HideOrShow(false);
+        }
+        TextWriter stderr = System.Console.Error;
+        StringWriter errors = new StringWriter();
+        System.Console.SetError(errors);
+        Tap(pair[0]);
+        Tap(pair[1]);
+        Host.Run(0.3f);
+        Click("WinView/BG/BackBtn");
+        System.Console.SetError(stderr);
+        Assert.IsType<LevelView>(Top);
+        Assert.Equal("", errors.ToString());
+    }
+
+    [Fact]
     public void LeavingALevelAndComingBackResumesIt()
     {
         Play();
         MatchTwoPairs();
+        Tile(4, 1).SetCardType(36);
+        Tile(6, 3).SetCardType(39);
+        board.SaveCurrentData();
         float time = DataManager.Instance.Time.GetTime();
         string[] left = Tiles().Select(c => c.name + c.Id).OrderBy(n => n).ToArray();
         Click("GameView/LeftButtons/BackBtn");
         Click("LevelView/Levels/LevelGroup/Level_0");
         Assert.Equal(left, Tiles().Select(c => c.name + c.Id).OrderBy(n => n));
+        Assert.Equal(new[] { 34, 35 }, new[] { Tile(4, 1).Id, Tile(6, 3).Id });
         Assert.Equal("Score: 200", Text("Score"));
         Assert.Equal(time, DataManager.Instance.Time.GetTime(), 3);
 

@@ -43,9 +43,11 @@ public class RulesTests : Game
         Assert.Equal("42;2", SaveLine(1));
         Assert.Equal(1, data.completed);
 
+        data.SaveCurrentData(new System.Text.StringBuilder("0"));
         data.Score = 750;
         data.RefreshSaveInfo();
         Assert.Equal("42;2", SaveLine(1));
+        Assert.False(File.Exists(Path.Combine(save, "Summer")));
         data.Score = 950;
         data.RefreshSaveInfo();
         Assert.Equal("42;3", SaveLine(1));
