@@ -415,6 +415,7 @@ public class GameView : UIBase
             if (dataManager.Score >= 100)
                 dataManager.Score -= 100;
             RefreshScore();
+            RefreshStep();
         }
         RefreshUndoBtn();
     }

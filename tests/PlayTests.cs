@@ -140,8 +140,11 @@ public class PlayTests : Game
     {
         Play();
         Card[] last = MatchTwoPairs();
+        string before = Text("Step");
         Click("GameView/RightButtons/NoundoBtn");
         Assert.Equal(12, Tiles().Count);
+        Assert.NotEqual(before, "Available: " + board.CalculateStep());
+        Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
         Assert.True(last[0].Active && last[1].Active);
         Assert.False(Tile(2, 1, 1).Active);
         Assert.Equal("Score: 100", Text("Score"));
