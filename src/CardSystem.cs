@@ -240,7 +240,7 @@ public class CardSystem : MonoBehaviour
             }
         }
 
-        if (remaining < 2)
+        if (remaining == 0)
         {
             Singleton<UIManager>.Instance.Push(UIType.Win);
         }
@@ -371,6 +371,7 @@ public class CardSystem : MonoBehaviour
                     }
                 }
                 duplicateValues = cardDic.GroupBy(x => x.Value.Id).Where(x => x.Count() > 1);
+                cardCount = cardDic.Values.Count(x => x.Active);
             }
             catch
             {
@@ -393,6 +394,7 @@ public class CardSystem : MonoBehaviour
             card.CheckCanSelect();
         }
         cardCount = cardDic.Count;
+        eliminateStack.Clear();
         SaveCurrentData();
         Singleton<MessageManager>.Instance.SendMessage(Msg.Refresh, null);
     }

@@ -158,6 +158,7 @@ public class PlayTests : Game
         Host.Run(1.1f);
         Click("GameView/LeftButtons/ReplayBtn");
         Assert.Equal(14, Tiles().Count);
+        Assert.Equal(0, board.GetUndoStackCount());
         Assert.Equal("Score: 0", Text("Score"));
         Assert.Equal("Time: 0:0", Text("Time"));
         Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
@@ -198,14 +199,23 @@ public class PlayTests : Game
     }
 
     [Fact]
-    public void FewerThanTwoFreeTilesWinAndBackReturnsToTheLevelList()
+    public void OnlyAClearedBoardWinsAndBackReturnsToTheLevelList()
     {
         Play();
-        Kinds(Tile(2, 3), Tile(12, 1));
-        foreach (Card c in Tiles().Except(new[] { Tile(2, 3), Tile(12, 1), Tile(12, 3), Tile(12, 3, 1) }))
+        Card[] stuck = { Tile(12, 3), Tile(12, 3, 1) };
+        Kinds(Tile(2, 3), Tile(12, 1), stuck[0], stuck[1]);
+        foreach (Card c in Tiles().Except(stuck.Concat(new[] { Tile(2, 3), Tile(12, 1) })))
         {
             c.HideOrShow(false);
         }
+        Tap(Tile(2, 3));
+        Tap(Tile(12, 1));
+        Host.Run(0.3f);
+        Assert.IsType<GameView>(Top);
+
+        stuck[0].HideOrShow(false);
+        stuck[1].HideOrShow(false);
+        Click("GameView/RightButtons/NoundoBtn");
         Tap(Tile(2, 3));
         Tap(Tile(12, 1));
         Host.Run(0.3f);
@@ -259,6 +269,9 @@ public class PlayTests : Game
         Click("GameView/RightButtons/NoundoBtn");
         Assert.True(Tile(2, 3).Active && Tile(12, 3, 1).Active);
         Assert.False(Tile(2, 1, 1).Active);
+
+        Click("GameView/LeftButtons/ShuffleBtn");
+        Assert.All(Tiles().GroupBy(c => c.Id), g => Assert.True(g.Count() % 2 == 0));
     }
 
     [Fact]
