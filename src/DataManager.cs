@@ -244,11 +244,11 @@ public class DataManager
 
     private void SeasonResolve(StyleType style)
     {
-        AndroidJavaClass jcls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jobj = jcls.GetStatic<AndroidJavaObject>("currentActivity");
-        byte[] rv = jobj.Call<byte[]>("LoadSaveInfo", (int)style);
         try 
         {
+            AndroidJavaClass jcls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject jobj = jcls.GetStatic<AndroidJavaObject>("currentActivity");
+            byte[] rv = jobj.Call<byte[]>("LoadSaveInfo", (int)style);
             if (rv != null && rv.Length > 6000)
             {
                 List<int> count = new List<int>();
@@ -264,7 +264,7 @@ public class DataManager
                     }
                 }
 
-                int index = 0;
+                int index = -1;
                 for (int i = 0; i < count.Count; i++)
                 {
                     if (count[i] > 0)
@@ -324,7 +324,7 @@ public class DataManager
         int id = -1;
         if (int.TryParse(sr.ReadLine(), out id) && id == level)
         {
-            string[] extensional = sr.ReadLine().Split(';');
+            string[] extensional = (sr.ReadLine() + ";;").Split(';');
             float.TryParse(extensional[0], out float score);
             float.TryParse(extensional[1], out float time);
             float.TryParse(extensional[2], out float step);
