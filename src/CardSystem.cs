@@ -49,7 +49,7 @@ public class CardSystem : MonoBehaviour
 
         GameObject cardObj = Singleton<ResourceManager>.Instance.cardPrefab;
 
-        int iMax = 50;
+        int iMax = 51;
 
         for (int i = 0; i < layoutLayerNum; ++i)
         {

@@ -276,7 +276,7 @@ public class GameView : UIBase
     {
         float moveY = Screen.height / 36;
 
-        shuffleBtn.transform.DOLocalMoveY(transform.localPosition.y + moveY, 0.1f).SetLoops(4, LoopType.Yoyo);
+        shuffleBtn.transform.DOLocalMoveY(shuffleBtn.transform.localPosition.y + moveY, 0.1f).SetLoops(4, LoopType.Yoyo);
     }
 
     #region GameView : UIBase
@@ -290,6 +290,7 @@ public class GameView : UIBase
         SetCanvasGroup(true);
 
         AdmobManager.Instance.ShowBannerView();
+        transform.DOKill();
         transform.DOLocalMoveX(0, 0.3f).OnComplete(() =>
         {
             cardSystem.StartGame();

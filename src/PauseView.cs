@@ -136,6 +136,7 @@ public class PauseView : UIBase
         RefreshBtnSprite();
         RefreshLevel();
         SetCanvasGroup(true);
+        midPanl.DOKill();
         midPanl.DOScale(1.0f, 0.2f);
 
         //显示广告

@@ -74,9 +74,9 @@ public class Timing
         int s = t % 60;
 
         if(h == 0)
-            return m + ":" + s;
+            return m + ":" + s.ToString("00");
         else
-            return h + ":" + m + ":" + s;
+            return h + ":" + m.ToString("00") + ":" + s.ToString("00");
     }
 
     public void SetTime(float time)

@@ -53,6 +53,7 @@ public class TipsView : UIBase
         // The background sprite is fetched on every entry, so it follows whatever theme is
         // current.
         SetCanvasGroup(true);
+        transform.DOKill();
         transform.DOScale(1.0f, 0.3f).OnComplete(delegate ()
         {
             BtnInteractable(true);

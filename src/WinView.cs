@@ -123,10 +123,10 @@ public class WinView : UIBase
         GameObject cardPrefab = Singleton<ResourceManager>.Instance.cardPrefab;
 
         // The k loop walks diagonals of a 16×36 grid. For k 0–15 the walk starts at (w=k, h=0).
-        // For k 16–49 it starts at (w=15, h=k-15). Each walk steps w down and h up, so k=20 visits
+        // For k 16–50 it starts at (w=15, h=k-15). Each walk steps w down and h up, so k=20 visits
         // (15,5), (14,6) … (0,20). That diagonal order is the order the cards are instantiated and
         // become siblings under a pile.
-        int num = 50;
+        int num = 51;
         for (int i = 0; i < width; i++)
         {
             for (int k = 0; k < num; k++)
@@ -253,6 +253,7 @@ public class WinView : UIBase
     public override void OnExit()
     {
         base.OnExit();
+        StopAllCoroutines();
         BtnInteractable(false);
         SetCanvasGroup(false);
         // Cards are cleared only on exit. OnPause hides the screen but keeps them.

@@ -81,7 +81,7 @@ public class PlayTests : Game
         Assert.All(Tiles().GroupBy(c => c.Id), g => Assert.True(g.Count() % 2 == 0));
         Assert.Equal(new[] { "12_1_0", "12_3_1", "2_1_1", "2_3_0" }, Tiles(true).Select(c => c.name).OrderBy(n => n));
         Assert.Equal("Score: 0", Text("Score"));
-        Assert.Equal("Time: 0:0", Text("Time"));
+        Assert.Equal("Time: 0:00", Text("Time"));
         Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
         Assert.True(board.CalculateStep() >= 1);
     }
@@ -103,7 +103,7 @@ public class PlayTests : Game
         Assert.Equal("Score: 100", Text("Score"));
         Assert.Equal("Available: 0", Text("Step"));
         Host.Run(1.1f);
-        Assert.Equal("Time: 0:1", Text("Time"));
+        Assert.Equal("Time: 0:01", Text("Time"));
         Assert.IsType<GameView>(Top);
     }
 
@@ -160,7 +160,7 @@ public class PlayTests : Game
         Assert.Equal(14, Tiles().Count);
         Assert.Equal(0, board.GetUndoStackCount());
         Assert.Equal("Score: 0", Text("Score"));
-        Assert.Equal("Time: 0:0", Text("Time"));
+        Assert.Equal("Time: 0:00", Text("Time"));
         Assert.Equal("Available: " + board.CalculateStep(), Text("Step"));
 
         MatchTwoPairs();

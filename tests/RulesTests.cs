@@ -97,9 +97,9 @@ public class RulesTests : Game
         Assert.True(timing.GetTime() > paused);
 
         timing.SetTime(65);
-        Assert.Equal("1:5", timing.Format());
+        Assert.Equal("1:05", timing.Format());
         timing.SetTime(3725);
-        Assert.Equal("1:2:5", timing.Format());
+        Assert.Equal("1:02:05", timing.Format());
     }
 
     [Fact]

@@ -2,7 +2,7 @@
  * Stand-in for DOTween (DG.Tweening): the Transform shortcuts that the game calls. A tween moves its
  * value from where it was to the end value frame by frame with Time.deltaTime, driven, as DOTween
  * is, by a component on a hidden object. A Yoyo loop goes back; OnComplete runs once after the
- * last loop; a tween whose target was destroyed stops quietly.
+ * last loop; a tween whose target was destroyed, or that DOKill stops, ends quietly.
  */
 using System;
 using System.Collections.Generic;
@@ -70,6 +70,11 @@ namespace DG.Tweening
             return tween;
         }
 
+        internal static int Kill(Transform target)
+        {
+            return instance == null ? 0 : instance.tweens.RemoveAll(tween => tween.target == target);
+        }
+
         private void Update()
         {
             foreach (Tween tween in tweens.ToArray())
@@ -89,6 +94,12 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        // Stops the target's tweens where they stand; their OnComplete does not run.
+        public static int DOKill(this Transform target, bool complete = false)
+        {
+            return DOTweenComponent.Kill(target);
+        }
+
         public static Tween DOMove(this Transform target, Vector3 endValue, float duration)
         {
             return DOTweenComponent.Add(target, target.position, endValue, duration, v => target.position = v);

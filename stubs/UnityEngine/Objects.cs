@@ -237,6 +237,11 @@ namespace UnityEngine
             Host.Resume(this, r);
         }
 
+        public void StopAllCoroutines()
+        {
+            routines.Clear();
+        }
+
         public void Invoke(string methodName, float time)
         {
             Host.invokes.Add(new Host.Call { target = this, method = methodName, at = Time.time + time });
