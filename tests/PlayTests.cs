@@ -177,12 +177,10 @@ public class PlayTests : Game
     public void ClearingTheBoardWinsAndOpensTheNextLevel()
     {
         Play();
-        for (int i = 0; i < 30 && Tiles().Count > 0; i++)
+        // Kinds that clear in any order: a random deal may end on a pair lying one on the other.
+        Kinds(Tile(2, 1, 1), Tile(12, 3, 1), Tile(2, 1), Tile(12, 3), Tile(2, 3), Tile(12, 1), Tile(4, 1), Tile(10, 1), Tile(4, 3), Tile(10, 3), Tile(6, 1), Tile(8, 1), Tile(6, 3), Tile(8, 3));
+        for (int i = 0; i < 7; i++)
         {
-            if (board.CalculateStep() == 0)
-            {
-                Click("GameView/LeftButtons/ShuffleBtn", 0.6f);
-            }
             MatchAPair();
         }
         Host.Run(0.3f);
