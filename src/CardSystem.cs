@@ -43,9 +43,9 @@ public class CardSystem : MonoBehaviour
     
     private void CreateCardLayout(string layoutData)
     {
-        string[] layoutSetp = layoutData.Split(';');
+        string[] layoutLines = layoutData.Split(';');
 
-        int layoutLayerNum = int.Parse(layoutSetp[0]);
+        int layoutLayerNum = int.Parse(layoutLines[0]);
 
         GameObject cardObj = Singleton<ResourceManager>.Instance.cardPrefab;
 
@@ -59,7 +59,7 @@ public class CardSystem : MonoBehaviour
 
                 for (int col = k - row; row >= 0 && col < Common.layoutCol; row--,col++)
                 {
-                    char flag = layoutSetp[i * Common.layoutRow + 3 + row].ToCharArray()[col];
+                    char flag = layoutLines[i * Common.layoutRow + 3 + row].ToCharArray()[col];
                     if (flag == '1')
                     {
                         GameObject tmpCard = Instantiate(cardObj, cardPile);
@@ -248,7 +248,7 @@ public class CardSystem : MonoBehaviour
 
     public int CalculateStep()
     {
-        int setp = 0;
+        int step = 0;
         foreach (IGrouping<int, KeyValuePair<Vector3, Card>> pairs in duplicateValues)
         {
             int temp = 0;
@@ -261,10 +261,10 @@ public class CardSystem : MonoBehaviour
                 }
             }
 
-            setp += temp / 2;
+            step += temp / 2;
         }
 
-        return setp;
+        return step;
     }
 
     public void CardCover(bool cover)

@@ -41,7 +41,7 @@ public class Common
     public const string BtnSoundOff = "BtnSoundOff";
     public const string GameBack = "GameBack";
     public const string Start = "Start";
-    public const string Match = "Mathch";
+    public const string Match = "Match";
     public const string TileBG = "TileBG";
     public const string LeftBG = "LeftBG";
     public const string RightBG = "RightBG";

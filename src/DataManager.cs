@@ -293,17 +293,17 @@ public class DataManager
 
     public void ClearCurrentData()
     {
-        string path1 = Application.persistentDataPath + "/" + style.ToString();
-        if (File.Exists(path1))
+        string path = Application.persistentDataPath + "/" + style.ToString();
+        if (File.Exists(path))
         {
-            File.Delete(path1);
+            File.Delete(path);
         }
     }
 
     public void SaveCurrentData(StringBuilder sb)
     {
-        string path1 = Application.persistentDataPath + "/" + style.ToString();
-        FileStream file = new FileStream(path1, FileMode.Create);
+        string path = Application.persistentDataPath + "/" + style.ToString();
+        FileStream file = new FileStream(path, FileMode.Create);
         StreamWriter sw = new StreamWriter(file);
         sw.Write(sb.ToString());
         sw.Flush();
@@ -313,12 +313,12 @@ public class DataManager
 
     public string LoadCurrentData()
     {
-        string path1 = Application.persistentDataPath + "/" + style.ToString();
-        if (!File.Exists(path1))
+        string path = Application.persistentDataPath + "/" + style.ToString();
+        if (!File.Exists(path))
         {
             return null;
         }
-        FileStream file = new FileStream(path1, FileMode.Open);
+        FileStream file = new FileStream(path, FileMode.Open);
         StreamReader sr = new StreamReader(file);
         //读取牌组模式id 第一行
         int id = -1;

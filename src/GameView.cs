@@ -20,7 +20,7 @@ public class GameView : UIBase
     Text scoreText;
 
     Image timeBG;
-    Image stepeBG;
+    Image stepBG;
     Image scoreBG;
     Image leftBtnsBG;
     Image rightBtnsBG;
@@ -92,7 +92,7 @@ public class GameView : UIBase
         scoreText = transform.Find("Info/Score/Value").GetComponent<Text>();
 
         timeBG = transform.Find("Info/Time").GetComponent<Image>();
-        stepeBG = transform.Find("Info/Step").GetComponent<Image>();
+        stepBG = transform.Find("Info/Step").GetComponent<Image>();
         scoreBG = transform.Find("Info/Score").GetComponent<Image>();
         leftBtnsBG = transform.Find("LeftButtons").GetComponent<Image>();
         rightBtnsBG = transform.Find("RightButtons").GetComponent<Image>();
@@ -255,7 +255,7 @@ public class GameView : UIBase
 
         GetComponent<Image>().sprite = instance.GetStyleResource("StyleBG");
         timeBG.sprite = instance.GetStyleResource("TextBG");
-        stepeBG.sprite = instance.GetStyleResource("Mathch");
+        stepBG.sprite = instance.GetStyleResource("Match");
         scoreBG.sprite = instance.GetStyleResource("TextBG");
         leftBtnsBG.sprite = instance.GetStyleResource("LeftBG");
         rightBtnsBG.sprite = instance.GetStyleResource("RightBG");

@@ -16,15 +16,15 @@ public class MessageManager
         _dicMessages[messageType] += handler;
     }
 
-    public void RemoveMsgListener(string messageType, DelMessageDelivery handele)
+    public void RemoveMsgListener(string messageType, DelMessageDelivery handler)
     {
         if (_dicMessages.ContainsKey(messageType))
         {
-            _dicMessages[messageType] -= handele;
+            _dicMessages[messageType] -= handler;
         }
     }
 
-    public void ClearALLMsgListener()
+    public void ClearAllMsgListener()
     {
         if (_dicMessages != null)
         {

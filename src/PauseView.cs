@@ -21,7 +21,7 @@ public class PauseView : UIBase
     private Button startBtn; // 开始继续按钮
     private Image levelImage; // 关卡图标
     private Text levelText; // 关卡描述
-    private Transform midPanl; //中间小菜单面板
+    private Transform midPanel; //中间小菜单面板
 
     private void Awake()
     {
@@ -54,7 +54,7 @@ public class PauseView : UIBase
     {
         ResourceManager rm = Singleton<ResourceManager>.Instance;
 
-        midPanl = transform.Find("BG");
+        midPanel = transform.Find("BG");
 
         //游戏暂停界面的组件
         canvasGroup = GetComponent<CanvasGroup>();
@@ -136,8 +136,8 @@ public class PauseView : UIBase
         RefreshBtnSprite();
         RefreshLevel();
         SetCanvasGroup(true);
-        midPanl.DOKill();
-        midPanl.DOScale(1.0f, 0.2f);
+        midPanel.DOKill();
+        midPanel.DOScale(1.0f, 0.2f);
 
         //显示广告
         Singleton<AdmobManager>.Instance.ShowBannerView();
@@ -151,7 +151,7 @@ public class PauseView : UIBase
 
         // Alpha and raycast blocking drop only in OnComplete, so the shrink stays visible after
         // input is already off.
-        midPanl.DOScale(0f, 0.2f).OnComplete(delegate ()
+        midPanel.DOScale(0f, 0.2f).OnComplete(delegate ()
         {
             SetCanvasGroup(false);
         });
@@ -164,7 +164,7 @@ public class PauseView : UIBase
         base.OnPause();
         BtnInteractable(false);
 
-        midPanl.DOScale(0f, 0.2f).OnComplete(delegate ()
+        midPanel.DOScale(0f, 0.2f).OnComplete(delegate ()
         {
             SetCanvasGroup(false);
         });
@@ -179,7 +179,7 @@ public class PauseView : UIBase
         base.OnResume();
         BtnInteractable(true);
         SetCanvasGroup(true);
-        midPanl.DOScale(1.0f, 0.2f);
+        midPanel.DOScale(1.0f, 0.2f);
     }
 
     //游戏暂停界面的交互管理

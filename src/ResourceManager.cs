@@ -7,7 +7,7 @@ public class ResourceManager
 
     public GameObject cardPrefab { get; private set; }
 
-    private Dictionary<string, Sprite> styleSpritDic = new Dictionary<string, Sprite>();
+    private Dictionary<string, Sprite> styleSpriteDic = new Dictionary<string, Sprite>();
 
     private Color textColor;
 
@@ -16,58 +16,58 @@ public class ResourceManager
         string path = null;
 
         path = string.Format("Texture/bg{0}", (int)style);
-        styleSpritDic.AddOrReplace("StyleBG", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("StyleBG", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/tilebg{0}", (int)style);
-        styleSpritDic.AddOrReplace("TileBG", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("TileBG", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/help_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Help", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Help", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/hint_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Hint", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Hint", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/match_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Mathch", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Match", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/menu_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Menu", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Menu", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/noundo_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Noundo", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Noundo", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/undo_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Undo", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Undo", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/pause_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Pause", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Pause", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/replay_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Replay", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Replay", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/shuffle_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Shuffle", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Shuffle", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/sound_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Sound", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Sound", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/soundoff_{0}", (int)style);
-        styleSpritDic.AddOrReplace("SoundOff", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("SoundOff", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/start_{0}", (int)style);
-        styleSpritDic.AddOrReplace("Start", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("Start", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/textarea_{0}", (int)style);
-        styleSpritDic.AddOrReplace("TextBG", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("TextBG", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/right_{0}", (int)style);
-        styleSpritDic.AddOrReplace("RightBG", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("RightBG", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/left_{0}", (int)style);
-        styleSpritDic.AddOrReplace("LeftBG", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("LeftBG", Resources.Load<Sprite>(path));
 
         path = string.Format("Texture/gameback_{0}", (int)style);
-        styleSpritDic.AddOrReplace("GameBack", Resources.Load<Sprite>(path));
+        styleSpriteDic.AddOrReplace("GameBack", Resources.Load<Sprite>(path));
 
         cardPrefab = Resources.Load<GameObject>(string.Format("Prefab/Card_{0}", (int)style));
 
@@ -91,7 +91,7 @@ public class ResourceManager
     public Sprite GetStyleResource(string key)
     {
         Sprite sprite;
-        styleSpritDic.TryGetValue(key, out sprite);
+        styleSpriteDic.TryGetValue(key, out sprite);
         return sprite;
     }
 
