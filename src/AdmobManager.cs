@@ -7,14 +7,14 @@ public class AdmobManager
     public static AdmobManager Instance => Singleton<AdmobManager>.Instance;
 
     public BannerView bannerView;
-    private string adUnitId_b = "ADMOB_BANNER_UNIT_ID";
-    private string adUnitId_i = "ADMOB_INTERSTITIAL_UNIT_ID";
+    private string bannerAdUnitId = "ADMOB_BANNER_UNIT_ID";
+    private string interstitialAdUnitId = "ADMOB_INTERSTITIAL_UNIT_ID";
     private InterstitialAd interstitial;
     private AdRequest request;
     private bool adblk;
-    private bool banner;
+    private bool noBanner;
 
-    public float width;
+    public float canvasScale;
 
     public AdmobManager()
     {
@@ -23,12 +23,12 @@ public class AdmobManager
 
     public void Init(float scale)
     {
-        float actualScreenHeight = Screen.dpi / (160f / 1.0f);
+        float density = Screen.dpi / (160f / 1.0f);
 
-        width = scale;
-        if ((320 * actualScreenHeight) > (1000 * scale) || (50* actualScreenHeight) > (150 * scale))
+        canvasScale = scale;
+        if ((320 * density) > (1000 * scale) || (50* density) > (150 * scale))
         {
-            banner = true;
+            noBanner = true;
         }
 
         if (!adblk)
@@ -40,9 +40,9 @@ public class AdmobManager
 
     private void InitBannerView()
     {
-        if (!banner)
+        if (!noBanner)
         {
-            bannerView = new BannerView(adUnitId_b, AdSize.Banner, AdPosition.Bottom);
+            bannerView = new BannerView(bannerAdUnitId, AdSize.Banner, AdPosition.Bottom);
 
             request = new AdRequest.Builder().Build();
 
@@ -54,14 +54,14 @@ public class AdmobManager
 
     private void InitInterstitial()
     {
-        interstitial = new InterstitialAd(adUnitId_i);
+        interstitial = new InterstitialAd(interstitialAdUnitId);
         request = new AdRequest.Builder().Build();
         interstitial.LoadAd(request);
     }
 
     public void ShowBannerView()
     {
-        if (!adblk && !banner)
+        if (!adblk && !noBanner)
         {
             bannerView.Show();
         }
@@ -69,7 +69,7 @@ public class AdmobManager
 
     public void HideBannerView()
     {
-        if (!adblk && !banner)
+        if (!adblk && !noBanner)
         {
             bannerView.Hide();
         }
@@ -97,7 +97,7 @@ public class AdmobManager
         {
             if (interstitial.IsLoaded())
                 interstitial.Show();
-            if (!banner)
+            if (!noBanner)
                 bannerView.Show();
         }
     }
@@ -106,7 +106,7 @@ public class AdmobManager
     {
         if (!adblk)
         {
-            if (!banner)
+            if (!noBanner)
                 bannerView.Hide();
             interstitial.Destroy();
         }

@@ -91,21 +91,21 @@ public class CardSystem : MonoBehaviour
         }
 
         int arrlength = values.Length;
-        int staticIndex = --arrlength;
-        int staticIndex2 = --arrlength;
+        int firstFreeIndex = --arrlength;
+        int secondFreeIndex = --arrlength;
         foreach (Card card in cardDic.Values)
         {
             if (card.Active)
             {
-                if (card.CanClick && staticIndex != -1)
+                if (card.CanClick && firstFreeIndex != -1)
                 {
-                    card.SetCardType(values[staticIndex]);
-                    staticIndex = -1;
+                    card.SetCardType(values[firstFreeIndex]);
+                    firstFreeIndex = -1;
                 }
-                else if (card.CanClick && staticIndex2 != -1)
+                else if (card.CanClick && secondFreeIndex != -1)
                 {
-                    card.SetCardType(values[staticIndex2]);
-                    staticIndex2 = -1;
+                    card.SetCardType(values[secondFreeIndex]);
+                    secondFreeIndex = -1;
                 }
                 else
                 {

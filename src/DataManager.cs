@@ -324,10 +324,10 @@ public class DataManager
         int id = -1;
         if (int.TryParse(sr.ReadLine(), out id) && id == level)
         {
-            string[] extensional = (sr.ReadLine() + ";;").Split(';');
-            float.TryParse(extensional[0], out float score);
-            float.TryParse(extensional[1], out float time);
-            float.TryParse(extensional[2], out float step);
+            string[] fields = (sr.ReadLine() + ";;").Split(';');
+            float.TryParse(fields[0], out float score);
+            float.TryParse(fields[1], out float time);
+            float.TryParse(fields[2], out float step);
             Score = (int)score;
             Time.SetTime(time);
             Step = (int)step;

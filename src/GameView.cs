@@ -8,7 +8,7 @@ public class GameView : UIBase
     Button pauseBtn;
     Button shuffleBtn;
     Button hintBtn;
-    Button noundoBtn;
+    Button undoBtn;
     Button backBtn;
     Button helpBtn;
     Button replayBtn;
@@ -83,7 +83,7 @@ public class GameView : UIBase
         replayBtn = transform.Find("LeftButtons/ReplayBtn").GetComponent<Button>();
 
         pauseBtn = transform.Find("RightButtons/PauseBtn").GetComponent<Button>();
-        noundoBtn = transform.Find("RightButtons/NoundoBtn").GetComponent<Button>();
+        undoBtn = transform.Find("RightButtons/NoundoBtn").GetComponent<Button>();
         helpBtn = transform.Find("RightButtons/HelpBtn").GetComponent<Button>();
 
         // 文本组件
@@ -104,8 +104,8 @@ public class GameView : UIBase
             shuffleBtn.onClick.AddListener(OnShuffleBtnClick);
         if (hintBtn != null)
             hintBtn.onClick.AddListener(OnHintBtnClick);
-        if (noundoBtn != null)
-            noundoBtn.onClick.AddListener(OnNoundoBtnClick);
+        if (undoBtn != null)
+            undoBtn.onClick.AddListener(OnUndoBtnClick);
         if (backBtn != null)
             backBtn.onClick.AddListener(OnBackBtnClick);
         if (replayBtn != null)
@@ -221,9 +221,9 @@ public class GameView : UIBase
     {
         int count = cardSystem.GetUndoStackCount();
         if (count < 2)
-            noundoBtn.GetComponent<Image>().sprite = ResourceManager.Instance.GetStyleResource("Noundo");
+            undoBtn.GetComponent<Image>().sprite = ResourceManager.Instance.GetStyleResource("Noundo");
         else
-            noundoBtn.GetComponent<Image>().sprite = ResourceManager.Instance.GetStyleResource("Undo");
+            undoBtn.GetComponent<Image>().sprite = ResourceManager.Instance.GetStyleResource("Undo");
     }
 
     /// <summary>
@@ -263,7 +263,7 @@ public class GameView : UIBase
         pauseBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Pause");
         shuffleBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Shuffle");
         hintBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Hint");
-        noundoBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Noundo");
+        undoBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Noundo");
         backBtn.GetComponent<Image>().sprite = instance.GetStyleResource("GameBack");
         helpBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Help");
         replayBtn.GetComponent<Image>().sprite = instance.GetStyleResource("Replay");
@@ -407,7 +407,7 @@ public class GameView : UIBase
     /// <summary>
     /// 悔棋按钮点击事件
     /// </summary>
-    public void OnNoundoBtnClick()
+    public void OnUndoBtnClick()
     {
         if (cardSystem != null)
         {

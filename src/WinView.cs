@@ -118,37 +118,36 @@ public class WinView : UIBase
         // The text is split on semicolons. Entry 0 is the layer count. Each layer i uses the 16
         // entries from index i*16+3, each a row read up to column 35, where '1' marks a card.
         string[] layout = layoutData.Split(';');
-        int width = int.Parse(layout[0]);
+        int layerNum = int.Parse(layout[0]);
 
         GameObject cardPrefab = Singleton<ResourceManager>.Instance.cardPrefab;
 
-        // The k loop walks diagonals of a 16×36 grid. For k 0–15 the walk starts at (w=k, h=0).
-        // For k 16–50 it starts at (w=15, h=k-15). Each walk steps w down and h up, so k=20 visits
-        // (15,5), (14,6) … (0,20). That diagonal order is the order the cards are instantiated and
+        // The k loop walks diagonals of a 16×36 grid. For k 0–15 the walk starts at (row=k, col=0).
+        // For k 16–50 it starts at (row=15, col=k-15). Each walk steps row down and col up, so k=20
+        // visits (15,5), (14,6) … (0,20). That diagonal order is the order the cards are instantiated and
         // become siblings under a pile.
         int num = 51;
-        for (int i = 0; i < width; i++)
+        for (int i = 0; i < layerNum; i++)
         {
             for (int k = 0; k < num; k++)
             {
-                int w;
-                int h;
+                int row;
+                int col;
                 if (k < 16)
                 {
-                    w = k;
-                    h = 0;
+                    row = k;
+                    col = 0;
                 }
                 else
                 {
-                    w = 15;
-                    h = k - 15;
+                    row = 15;
+                    col = k - 15;
                 }
 
-                for (; w >= 0 && h < 36; w--, h++)
+                for (; row >= 0 && col < 36; row--, col++)
                 {
-                    int row = i * 16 + 3 + w;
-                    int col = h;
-                    char item = layout[row].ToCharArray()[col];
+                    int line = i * 16 + 3 + row;
+                    char item = layout[line].ToCharArray()[col];
 
                     if (item == '1')
                     {
@@ -164,7 +163,7 @@ public class WinView : UIBase
                         }
 
                         //设置前景卡牌的位置
-                        Vector2 pos = Common.oriPos + new Vector2(col * 41f + (-10 * i), w * (-48f) + (10 * i));
+                        Vector2 pos = Common.oriPos + new Vector2(col * 41f + (-10 * i), row * (-48f) + (10 * i));
                         // Cards sit 41 units apart per column and 48 down per row from
                         // Common.oriPos, and each layer shifts 10 left and 10 up. For example,
                         // layer 1, row 2, column 5 lands at oriPos + (195, -86).
