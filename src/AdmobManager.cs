@@ -23,7 +23,7 @@ public class AdmobManager
 
     public void Init(float scale)
     {
-        float density = Screen.dpi / (160f / 1.0f);
+        float density = Screen.dpi / 160f;
 
         canvasScale = scale;
         if ((320 * density) > (1000 * scale) || (50* density) > (150 * scale))

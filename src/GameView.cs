@@ -232,7 +232,7 @@ public class GameView : UIBase
     public void Replay()
     {
         dataManager.Score = 0;
-        timeText.text = "Time: " + "0:00";
+        timeText.text = "Time: 0:00";
         scoreText.text = "Score: 0";
         RefreshStep();
         timer.Reset();
@@ -248,7 +248,7 @@ public class GameView : UIBase
         timeText.color = txtColor;
         scoreText.color = txtColor;
         stepText.color = txtColor;
-        timeText.text = "Time: " + "0:00";
+        timeText.text = "Time: 0:00";
         scoreText.text = "Score: 0";
         timer.Reset();
         dataManager.Score = 0;

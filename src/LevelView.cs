@@ -134,8 +134,8 @@ public class LevelView : UIBase
 
         levelLock.transform.DOScale(0, 1).OnComplete(() =>
         {
-            levelLock.gameObject.SetActive(false);
-            levelBlack.gameObject.SetActive(false);
+            levelLock.SetActive(false);
+            levelBlack.SetActive(false);
         });
     }
 

@@ -38,14 +38,7 @@ public class MessageManager
         {
             if (del != null)
             {
-                if (kv != null)
-                {
-                    del(kv);
-                }
-                else
-                {
-                    del(null);
-                }
+                del(kv);
             }
         }
     }

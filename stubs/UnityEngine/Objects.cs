@@ -64,11 +64,6 @@ namespace UnityEngine
             get { return (RectTransform)components[0]; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public bool activeSelf
         {
             get { return active; }
