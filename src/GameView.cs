@@ -181,13 +181,13 @@ public class GameView : UIBase
         Vector2 leftMidTarget = new Vector2(midTarget.x - 20.5f, midTarget.y);
         Vector2 rightMidTarget = new Vector2(midTarget.x + 20.5f, midTarget.y);
 
-        leftCardGo.transform.DOMove(leftTarget, 0.2f).OnComplete(() =>
+        leftCardGo.transform.DOMove(leftTarget, Common.eliminateTime).OnComplete(() =>
         {
-            leftCardGo.transform.DOMove(leftMidTarget, 0.2f);
+            leftCardGo.transform.DOMove(leftMidTarget, Common.eliminateTime);
         });
-        rightCardGo.transform.DOMove(rightTarget, 0.2f).OnComplete(() =>
+        rightCardGo.transform.DOMove(rightTarget, Common.eliminateTime).OnComplete(() =>
         {
-            rightCardGo.transform.DOMove(rightMidTarget, 0.2f).OnComplete(() =>
+            rightCardGo.transform.DOMove(rightMidTarget, Common.eliminateTime).OnComplete(() =>
             {
                 Destroy(leftCardGo);
                 Destroy(rightCardGo);

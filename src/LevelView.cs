@@ -80,7 +80,7 @@ public class LevelView : UIBase
         int completed = dataManager.completed;
 
         RectTransform rt = levelGroup.GetComponent<RectTransform>();
-        float width = (levelCount / 2) * 450f;
+        float width = (levelCount / 2) * Common.levelPrefabWidth;
         rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 
         for (int i = 0; i < levelCount; i++)
@@ -165,14 +165,14 @@ public class LevelView : UIBase
         BtnInteractable(false);
 
         transform.DOLocalMoveX(Screen.width, 0.3f);
-        Invoke("DelayClose", 0.3f);
+        Invoke("DelayClose", Common.viewDelay);
     }
 
     public override void OnPause()
     {
         base.OnPause();
         BtnInteractable(false);
-        Invoke("DelayClose", 0.3f);
+        Invoke("DelayClose", Common.viewDelay);
     }
 
     /// <summary>

@@ -116,7 +116,7 @@ public class StyleView : UIBase
         BtnInteractable(false);
         // Invoke looks the method up by name. The 0.3 s delay matches the slide duration, and
         // renaming DelayClose would silently break the hide.
-        Invoke("DelayClose", 0.3f);
+        Invoke("DelayClose", Common.viewDelay);
     }
 
     //风格界面的状态默认暂停方法
@@ -124,7 +124,7 @@ public class StyleView : UIBase
     {
         base.OnPause();
         BtnInteractable(false);
-        Invoke("DelayClose", 0.3f);
+        Invoke("DelayClose", Common.viewDelay);
     }
 
     //游戏延迟关闭（将组件隐藏）

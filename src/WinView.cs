@@ -122,10 +122,10 @@ public class WinView : UIBase
 
         GameObject cardPrefab = Singleton<ResourceManager>.Instance.cardPrefab;
 
-        // The k loop walks diagonals of a 16×36 grid. For k 0–15 the walk starts at (row=k, col=0).
-        // For k 16–50 it starts at (row=15, col=k-15). Each walk steps row down and col up, so k=20
-        // visits (15,5), (14,6) … (0,20). That diagonal order is the order the cards are instantiated and
-        // become siblings under a pile.
+        // The k loop walks diagonals of a 16×36 grid. For k 0–15 the walk starts at (row=k,
+        // col=0). For k 16–50 it starts at (row=15, col=k-15). Each walk steps row down and col
+        // up, so k=20 visits (15,5), (14,6) … (0,20). That diagonal order is the order the cards
+        // are instantiated and become siblings under a pile.
         int num = 51;
         for (int i = 0; i < layerNum; i++)
         {
@@ -133,7 +133,7 @@ public class WinView : UIBase
             {
                 int row;
                 int col;
-                if (k < 16)
+                if (k < Common.layoutRow)
                 {
                     row = k;
                     col = 0;
@@ -144,9 +144,9 @@ public class WinView : UIBase
                     col = k - 15;
                 }
 
-                for (; row >= 0 && col < 36; row--, col++)
+                for (; row >= 0 && col < Common.layoutCol; row--, col++)
                 {
-                    int line = i * 16 + 3 + row;
+                    int line = i * Common.layoutRow + 3 + row;
                     char item = layout[line].ToCharArray()[col];
 
                     if (item == '1')
@@ -163,7 +163,8 @@ public class WinView : UIBase
                         }
 
                         //设置前景卡牌的位置
-                        Vector2 pos = Common.oriPos + new Vector2(col * 41f + (-10 * i), row * (-48f) + (10 * i));
+                        Vector2 pos = Common.oriPos + new Vector2(col * Common.cardOffsetX + Common.layerOffsetX * i,
+                            row * Common.cardOffsetY + Common.layerOffsetY * i);
                         // Cards sit 41 units apart per column and 48 down per row from
                         // Common.oriPos, and each layer shifts 10 left and 10 up. For example,
                         // layer 1, row 2, column 5 lands at oriPos + (195, -86).
