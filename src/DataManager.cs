@@ -94,17 +94,16 @@ public class DataManager
         }
         else
         {
-            string[] ss = levelData[selectedStyle].Split(';');
-            char[] temp = ss[1].ToCharArray();
+            string[] levelInfo = levelData[selectedStyle].Split(';');
+            char[] stars = levelInfo[1].ToCharArray();
 
-            if (temp[level * 2] - '0' > star)
+            if (stars[level * 2] - '0' > star)
             {
                 ClearCurrentData();
                 return;
             }
-            temp[level * 2] = (char)(star + '0');
-            string star2 = new string(temp);
-            levelData[selectedStyle] = ss[0] + ";" + star2;
+            stars[level * 2] = (char)(star + '0');
+            levelData[selectedStyle] = levelInfo[0] + ";" + new string(stars);
         }
         SaveInfo();
         ClearCurrentData();

@@ -52,8 +52,6 @@ public class PauseView : UIBase
     //游戏暂停界面的所有按钮
     private void GetAllComponent()
     {
-        ResourceManager rm = Singleton<ResourceManager>.Instance;
-
         midPanel = transform.Find("BG");
 
         //游戏暂停界面的组件
